@@ -24,15 +24,15 @@ namespace AllocationLab.Misc
 			for (var date = startDate;	date <= endDate; date = date.AddDays (1))
 			{
 				string fileName = date.ToString ("yyyyMMdd") + ".csv";
-				FilesIO.ToOneFile (emptyListString, new FileInfo ("Output_EmptyDailyBar\\" + fileName));
+				FilesIO.ToOneFile (emptyListString, new FileInfo ("Output_EmptyDailyBar/" + fileName));
 			}
 		}
 
 		public static void ReplaceAllocationLabInputData()
 		{
-			var sourceDirectory	= new DirectoryInfo ("ReplaceInputData\\0.Input_SourceData");
+			var sourceDirectory	= new DirectoryInfo ("ReplaceInputData/0.Input_SourceData");
 
-			var listDirectory = Dir.GetAllDirectories (new DirectoryInfo ("..\\Test"), "0.Input_SourceData");
+			var listDirectory = Dir.GetAllDirectories (new DirectoryInfo ("../Test"), "0.Input_SourceData");
 
 			foreach (var directory in listDirectory) 
 			{
@@ -47,7 +47,7 @@ namespace AllocationLab.Misc
 
 		public static void RunAllAllocationLabStartAll()
 		{
-			List<FileInfo> listStartAllFileInfo = Dir.GetAllFiles (new DirectoryInfo ("..\\Test"), "_StartAll.bat");
+			List<FileInfo> listStartAllFileInfo = Dir.GetAllFiles (new DirectoryInfo ("../Test"), "_StartAll.bat");
 
 			foreach (var startAllFileInfo in listStartAllFileInfo) 
 			{
@@ -70,7 +70,7 @@ namespace AllocationLab.Misc
 
 		public static void CollectAllocationLabResult()
 		{
-			var listDirectory = Dir.GetAllDirectories (new DirectoryInfo ("..\\Test"), "3.Output_NewPnlSeries");
+			var listDirectory = Dir.GetAllDirectories (new DirectoryInfo ("../Test"), "3.Output_NewPnlSeries");
 
 			foreach (var directory in listDirectory) 
 			{
@@ -78,23 +78,23 @@ namespace AllocationLab.Misc
 				GeneratePortfolioPnl (directory.FullName);
 			}
 
-			var projectPath = new DirectoryInfo ("..\\Test").FullName;
+			var projectPath = new DirectoryInfo ("../Test").FullName;
 
 			// Old results are deleted only after all folder totals are rebuilt and before copying,
 			// so the output holds just this run.
-			if (Directory.Exists ("AllocationLabResult_Output\\"))
+			if (Directory.Exists ("AllocationLabResult_Output/"))
 			{
-				Dir.DeleteDirectory ("AllocationLabResult_Output\\", true);
+				Dir.DeleteDirectory ("AllocationLabResult_Output/", true);
 			}
 
 			foreach (var directory in listDirectory) 
 			{
 				// The output name is the path under Test with the WorkSpace part dropped and
 				// separators turned into '#', so each scenario becomes one flat folder name.
-				var outputFileName = @"AllocationLabResult_Output\"  + directory.FullName
-					.Replace (projectPath + "\\", "")
-					.Replace (@"\WorkSpace\3.Output_NewPnlSeries", "")
-					.Replace ("\\", "#");
+				var outputFileName = @"AllocationLabResult_Output/"  + directory.FullName
+					.Replace (projectPath + "/", "")
+					.Replace (@"/WorkSpace/3.Output_NewPnlSeries", "")
+					.Replace ("/", "#");
 				var outputDirectoryInfo = new DirectoryInfo (outputFileName);
 				Dir.CopyFolder (directory, outputDirectoryInfo, true);
 			}
@@ -139,10 +139,10 @@ namespace AllocationLab.Misc
 
 		public static void CopyRunCopy()
 		{
-			var listIo = CSVEditor.Open ("CopyRunCopyInput\\IoList.csv");
+			var listIo = CSVEditor.Open ("CopyRunCopyInput/IoList.csv");
 
 
-			var outputDir = new DirectoryInfo ("CopyRunCopyOutput\\AllocatedPnl");
+			var outputDir = new DirectoryInfo ("CopyRunCopyOutput/AllocatedPnl");
 
 			foreach (var io in listIo) 
 			{
@@ -153,7 +153,7 @@ namespace AllocationLab.Misc
 				var sourceDir = new DirectoryInfo (io [0]);
 				//Output
 				Environment.CurrentDirectory = io [1];
-				var targetDirectory = new DirectoryInfo (Path.Combine (Environment.CurrentDirectory, "0.Input_SourceData\\Pnl"));
+				var targetDirectory = new DirectoryInfo (Path.Combine (Environment.CurrentDirectory, "0.Input_SourceData/Pnl"));
 				GoodValue.Assert (sourceDir.Exists);
 				Dir.CopyFolder (sourceDir, targetDirectory, true,true);
 				var process = new Process ();
@@ -163,7 +163,7 @@ namespace AllocationLab.Misc
 				process.WaitForExit ();
 
 				//Allocation.txt
-				var sourceFile = new FileInfo (Path.Combine (Environment.CurrentDirectory, "0.Input_SourceData\\Pnl\\Allocation.txt"));
+				var sourceFile = new FileInfo (Path.Combine (Environment.CurrentDirectory, "0.Input_SourceData/Pnl/Allocation.txt"));
 				GoodValue.Assert (sourceFile.Exists);
 				var targetFile = new FileInfo(io [2]);
 				if (!targetFile.Directory.Exists)
@@ -179,7 +179,7 @@ namespace AllocationLab.Misc
 		}
 		public static void CopyRun()
 		{
-			var listIo = CSVEditor.Open ("CopyRunCopyInput\\IoList.csv");
+			var listIo = CSVEditor.Open ("CopyRunCopyInput/IoList.csv");
 
 
 			foreach (var io in listIo) 
@@ -214,9 +214,9 @@ namespace AllocationLab.Misc
 				// grouped by one timestamp per call, so repeat runs do not collide.
 				if (allocationConfig.GetDouble (directory.Name) == 0) 
 				{
-					var targetDir = new DirectoryInfo (directory.Parent.Parent.FullName + "\\X\\" + dateString);
+					var targetDir = new DirectoryInfo (directory.Parent.Parent.FullName + "/X/" + dateString);
 					Dir.CreateFolder (targetDir, false);
-					directory.MoveTo (targetDir.FullName + "\\" + directory.Name);
+					directory.MoveTo (targetDir.FullName + "/" + directory.Name);
 				}
 			}
 		}
@@ -340,8 +340,8 @@ namespace AllocationLab.Misc
 				allocation_synBase [symBase] += initXSynBase;
 			}
 
-			CSVEditor.Save (listToEditString, Path.Combine(outputDirectoryInfo.FullName,"Allocation_BaseCurrency\\Allocation_BaseCurrency.csv"));
-			CSVEditor.Save (listToEditString, Path.Combine(outputDirectoryInfo.FullName,string.Format("Allocation_BaseCurrency\\Allocation_BaseCurrency {0}.csv" ,DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF"))));
+			CSVEditor.Save (listToEditString, Path.Combine(outputDirectoryInfo.FullName,"Allocation_BaseCurrency/Allocation_BaseCurrency.csv"));
+			CSVEditor.Save (listToEditString, Path.Combine(outputDirectoryInfo.FullName,string.Format("Allocation_BaseCurrency/Allocation_BaseCurrency {0}.csv" ,DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF"))));
 
 			var config = new Configuration (Path.Combine (inputDirectoryInfo.FullName, "LeverageAndBtcSize.txt"));
 			var leverage = config.GetDouble ("Leverage");
@@ -362,9 +362,9 @@ namespace AllocationLab.Misc
 			// keeps for each currency the largest target seen across runs, and currencies missing
 			// from this run stay at their old value.
 			var listOld = new Dictionary<string, double> ();
-			if( new FileInfo(Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrency\\BorrowingTarget_BaseCurrency.csv")).Exists)
+			if( new FileInfo(Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrency/BorrowingTarget_BaseCurrency.csv")).Exists)
 			{
-				var listBorrowingTarget = CSVEditor.Open (Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrency\\BorrowingTarget_BaseCurrency.csv"));
+				var listBorrowingTarget = CSVEditor.Open (Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrency/BorrowingTarget_BaseCurrency.csv"));
 				foreach (var borrowingTarget in listBorrowingTarget) 
 				{
 					// A duplicate currency in the previous target file throws here.
@@ -386,16 +386,16 @@ namespace AllocationLab.Misc
 				borrowingTargetMaxOutputDirectory.Create ();
 
 			var borrowingTargetMaxString = CollectionToString.DictionaryToString (listOld, ",");
-			FilesIO.ToOneFile (borrowingTargetMaxString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,string.Format("BorrowingTarget_BaseCurrencyMax\\BorrowingTarget_BaseCurrencyMax {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF")))));
-			FilesIO.ToOneFile (borrowingTargetMaxString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,"BorrowingTarget_BaseCurrencyMax\\BorrowingTarget_BaseCurrencyMax.csv")));
+			FilesIO.ToOneFile (borrowingTargetMaxString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,string.Format("BorrowingTarget_BaseCurrencyMax/BorrowingTarget_BaseCurrencyMax {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF")))));
+			FilesIO.ToOneFile (borrowingTargetMaxString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,"BorrowingTarget_BaseCurrencyMax/BorrowingTarget_BaseCurrencyMax.csv")));
 
 			var borrowingTargetOutputDirectory = new DirectoryInfo (Path.Combine (outputDirectoryInfo.FullName,"BorrowingTarget_BaseCurrency"));
 			if (! borrowingTargetOutputDirectory.Exists)
 				borrowingTargetOutputDirectory.Create ();
 
 			var borrowingTargetString = CollectionToString.DictionaryToString (borrwingMaxAllocation_synBase, ",");
-			FilesIO.ToOneFile (borrowingTargetString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,string.Format("BorrowingTarget_BaseCurrency\\BorrowingTarget_BaseCurrency {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF")))));
-			FilesIO.ToOneFile (borrowingTargetString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,"BorrowingTarget_BaseCurrency\\BorrowingTarget_BaseCurrency.csv")));
+			FilesIO.ToOneFile (borrowingTargetString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,string.Format("BorrowingTarget_BaseCurrency/BorrowingTarget_BaseCurrency {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF")))));
+			FilesIO.ToOneFile (borrowingTargetString, new FileInfo (Path.Combine (outputDirectoryInfo.FullName,"BorrowingTarget_BaseCurrency/BorrowingTarget_BaseCurrency.csv")));
 		}
 
 		public static void AmmendZeroAllocation(string xPath,string xResultPath)
@@ -482,8 +482,8 @@ namespace AllocationLab.Misc
 			if(!outputDirectoryInfo.Exists)
 				outputDirectoryInfo.Create ();
 
-			FilesIO.ToOneFile (string2Save, new FileInfo ("AggregatedCurrencySizeOutput\\AggregatedCurrencySize.csv"));
-			FilesIO.ToOneFile(string2Save,new FileInfo(string.Format("AggregatedCurrencySizeOutput\\AggregatedCurrencySize {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF"))));
+			FilesIO.ToOneFile (string2Save, new FileInfo ("AggregatedCurrencySizeOutput/AggregatedCurrencySize.csv"));
+			FilesIO.ToOneFile(string2Save,new FileInfo(string.Format("AggregatedCurrencySizeOutput/AggregatedCurrencySize {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF"))));
 		}
 
 		public static void ExtractZip(string zipFilePath, string outputPath)
@@ -543,9 +543,9 @@ namespace AllocationLab.Misc
 			// Both result files are always written, even when empty, so an earlier error list is
 			// replaced.
 			Dir.CreateFolder (new DirectoryInfo ("CheckingOutput"), false);
-			var outputFilePath = @"CheckingOutput\TickDataVolumeError.csv";
+			var outputFilePath = @"CheckingOutput/TickDataVolumeError.csv";
 			FilesIO.ToOneFile (listProblem, new FileInfo (outputFilePath));
-			var outputFilePathWithDatetime = string.Format(@"CheckingOutput\TickDataVolumeError {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF"));
+			var outputFilePathWithDatetime = string.Format(@"CheckingOutput/TickDataVolumeError {0}.csv",DateTime.Now.ToString ("yyyyMMdd HHmmss.FFF"));
 			FilesIO.ToOneFile (listProblem, new FileInfo (outputFilePathWithDatetime));
 			if (listProblem.Count > 0) 
 			{

@@ -34,24 +34,24 @@ namespace AllocationLab.Misc
         //delete folders
         static void DeleteFolders()
         {
-            string filePath = _currentPath + "\\2.MappingCopyPmPnl\\MappingCopyPnlInput\\SourcePmPnl";
+            string filePath = _currentPath + "/2.MappingCopyPmPnl/MappingCopyPnlInput/SourcePmPnl";
             deleteDirectory(filePath);
 
-            filePath = _currentPath + "\\3.GroupByLegs\\Configuration\\Traders\\";
+            filePath = _currentPath + "/3.GroupByLegs/Configuration/Traders/";
             deleteDirectory(filePath);
 
-            filePath = _currentPath + "\\3.GroupByLegs\\Output_GroupedByBothLegs\\";
+            filePath = _currentPath + "/3.GroupByLegs/Output_GroupedByBothLegs/";
             deleteDirectory(filePath);
-            filePath = _currentPath + "\\3.GroupByLegs\\Output_GroupedByLeg1\\";
+            filePath = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg1/";
             deleteDirectory(filePath);
-            filePath = _currentPath + "\\3.GroupByLegs\\Output_GroupedByLeg2\\";
+            filePath = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg2/";
             deleteDirectory(filePath);
         }
 
         //_PmDataToFoldersX.bat
         static void RunStep1()
         {
-            string batPath = "\\1.PmPnlCsvToStrategy\\";
+            string batPath = "/1.PmPnlCsvToStrategy/";
 
             // Resets _currentPath, so this step also works when called without Preprocess.
             _currentPath = Environment.CurrentDirectory;
@@ -68,8 +68,8 @@ namespace AllocationLab.Misc
         //retrieve AggregatedPnlSeries.csv
         static void RunStep2()
         {
-            string folderPnlOut = _currentPath + "\\1.PmPnlCsvToStrategy\\Output_Pnl\\";
-            string filepath = _currentPath + "\\2.MappingCopyPmPnl\\MappingCopyPnlInput\\SourcePmPnl";
+            string folderPnlOut = _currentPath + "/1.PmPnlCsvToStrategy/Output_Pnl/";
+            string filepath = _currentPath + "/2.MappingCopyPmPnl/MappingCopyPnlInput/SourcePmPnl";
 
             Debug.Assert(Directory.Exists(folderPnlOut), "Folder does not exist");
 
@@ -89,7 +89,7 @@ namespace AllocationLab.Misc
             }
 
             //execute _MappingCopyPmPnl.bat
-            string batgetfoldersCurrent = _currentPath + "\\2.MappingCopyPmPnl\\";
+            string batgetfoldersCurrent = _currentPath + "/2.MappingCopyPmPnl/";
             string batFileFullPath = batgetfoldersCurrent + "_MappingCopyPmPnl.bat";
 
             Debug.Assert(File.Exists(batFileFullPath), "_MappingCopyPmPnl.bat File does not exist");
@@ -97,7 +97,7 @@ namespace AllocationLab.Misc
 
             //Check Files
             //check latest date
-            var folder = new DirectoryInfo("2.MappingCopyPmPnl\\MappingCopyPnlOutput");
+            var folder = new DirectoryInfo("2.MappingCopyPmPnl/MappingCopyPnlOutput");
             var files = Dir.GetAllFiles(folder, "AggregatedPnlSeries.csv");
             int lastDate = 0;
             foreach (var file in files)
@@ -180,8 +180,8 @@ namespace AllocationLab.Misc
         //GroupByLegs.bat
         static void RunStep3()
         {
-            string filePathOutput = _currentPath + "\\2.MappingCopyPmPnl\\MappingCopyPnlOutput\\";
-            string filePath = _currentPath + "\\3.GroupByLegs\\Configuration\\Traders\\";
+            string filePathOutput = _currentPath + "/2.MappingCopyPmPnl/MappingCopyPnlOutput/";
+            string filePath = _currentPath + "/3.GroupByLegs/Configuration/Traders/";
 
             Debug.Assert(Directory.Exists(filePathOutput), "Folder does not exist");
 
@@ -190,11 +190,11 @@ namespace AllocationLab.Misc
             deleteDirectory(filePath);
             Directory.CreateDirectory(filePath);
 
-            string filepathOutput = _currentPath + "\\3.GroupByLegs\\Output_GroupedByBothLegs\\";
+            string filepathOutput = _currentPath + "/3.GroupByLegs/Output_GroupedByBothLegs/";
             deleteDirectory(filepathOutput);
-            filepathOutput = _currentPath + "\\3.GroupByLegs\\Output_GroupedByLeg1\\";
+            filepathOutput = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg1/";
             deleteDirectory(filepathOutput);
-            filepathOutput = _currentPath + "\\3.GroupByLegs\\Output_GroupedByLeg2\\";
+            filepathOutput = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg2/";
             deleteDirectory(filepathOutput);
 
             _listPathSource.Clear();
@@ -205,7 +205,7 @@ namespace AllocationLab.Misc
                 CopyFiles(_listPathSource[i], filePath);
             }
 
-            string batgetfoldersCurrent = _currentPath + "\\3.GroupByLegs\\";
+            string batgetfoldersCurrent = _currentPath + "/3.GroupByLegs/";
             string batFileFullPath = batgetfoldersCurrent + "GroupByLegs.bat";
 
             Debug.Assert(File.Exists(batFileFullPath), "GroupByLegs.bat File does not exist");
@@ -247,9 +247,9 @@ namespace AllocationLab.Misc
                             var parentPath = Directory.GetParent(files[i]).Name;
                             // savePath is reassigned inside the loop. This is harmless only
                             // because a folder holds at most one file with this exact name.
-                            savePath = savePath + "\\" + parentPath;
+                            savePath = savePath + "/" + parentPath;
                             if (!Directory.Exists(savePath)) Directory.CreateDirectory(savePath);
-                            File.Copy(sourcePath + "\\" + Path.GetFileName(files[i]), savePath + "\\" + Path.GetFileName(files[i]),true);
+                            File.Copy(sourcePath + "/" + Path.GetFileName(files[i]), savePath + "/" + Path.GetFileName(files[i]),true);
                         }
                     }
                 }

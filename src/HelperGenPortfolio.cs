@@ -40,7 +40,7 @@ namespace AllocationLab.Misc
                     for (int j = 0; j < xSeries.Count; j++)
                         rows.Add(new string[] { xSeriesDate[j].ToString(), kv.Value[j].ToString() });
 
-                    CSVEditor.Save(rows, rootDI.FullName + "\\#Portfolio.csv");
+                    CSVEditor.Save(rows, rootDI.FullName + "/#Portfolio.csv");
                 }
             }
 
@@ -67,7 +67,7 @@ namespace AllocationLab.Misc
 
             foreach (DirectoryInfo subDi in subDis)
             {
-                SortedList<int, double> subPnlList = GetPnlList(subDi.FullName + "\\AggregatedPnlSeries.csv", filterStartDate, filterEndDate);
+                SortedList<int, double> subPnlList = GetPnlList(subDi.FullName + "/AggregatedPnlSeries.csv", filterStartDate, filterEndDate);
 
                 string pnlCurveName = GetPnlCurverName(initEquity, subDi.Name, subPnlList);
                 // Two folders producing the same name and statistics share one key, and a later
@@ -128,8 +128,8 @@ namespace AllocationLab.Misc
         /// </summary>
         private static void SavePortfolioAllocationFile_SharpeFiltering(DirectoryInfo outputDir, List<double> xSeries, Dictionary<string, List<double>> ySeriesList, double initEquity)
         {
-            FilesIO.ToOneFile(new List<string>(), new FileInfo(outputDir.FullName + "\\Allocation.txt"));
-            Configuration cfg = new Configuration(outputDir.FullName + "\\Allocation.txt");
+            FilesIO.ToOneFile(new List<string>(), new FileInfo(outputDir.FullName + "/Allocation.txt"));
+            Configuration cfg = new Configuration(outputDir.FullName + "/Allocation.txt");
 
             foreach (KeyValuePair<string, List<double>> kv in ySeriesList)
             {
