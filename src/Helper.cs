@@ -56,6 +56,7 @@ namespace AllocationLab.Misc
 				// each script runs to completion before the next starts.
 				process.StartInfo.FileName = "_StartAll.bat";
 				process.StartInfo.WorkingDirectory = startAllFileInfo.Directory.FullName;
+				process.StartInfo.UseShellExecute = true;
 
 				process.Start ();
 				process.WaitForExit ();
@@ -159,6 +160,7 @@ namespace AllocationLab.Misc
 				var process = new Process ();
 				process.StartInfo.FileName = "WinRemoteClient_AlphaCmd.exe";
 				process.StartInfo.WorkingDirectory = Path.Combine(io [1],"_AllocationLabClient");
+				process.StartInfo.UseShellExecute = true;
 				process.Start ();
 				process.WaitForExit ();
 
@@ -197,6 +199,7 @@ namespace AllocationLab.Misc
 				var process = new Process ();
 				process.StartInfo.FileName = "WinRemoteClient_AlphaCmd.exe";
 				process.StartInfo.WorkingDirectory = Path.Combine(io [1],"_AllocationLabClient");
+				process.StartInfo.UseShellExecute = true;
 				process.Start ();
 				process.WaitForExit ();
 			}
