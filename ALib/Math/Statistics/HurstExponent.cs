@@ -36,16 +36,15 @@ namespace ALib.Math.Statistics
                 {
                     var chunk = _values.GetRange(start, size);
                     var stat = new Statistic(chunk);
-                    double cumulative = 0.0, max = 0.0, min = 0.0, squares = 0.0;
+                    double cumulative = 0.0, max = 0.0, min = 0.0;
                     foreach (var value in chunk)
                     {
                         cumulative += value - stat.Mean;
                         max = System.Math.Max(max, cumulative);
                         min = System.Math.Min(min, cumulative);
-                        squares += (value - stat.Mean) * (value - stat.Mean);
                     }
                     // R/S uses the population deviation; a flat chunk has no range to rescale.
-                    double deviation = System.Math.Sqrt(squares / size);
+                    double deviation = stat.Stdev * System.Math.Sqrt((size - 1.0) / size);
                     if (deviation > 0)
                     {
                         totalRescaledRange += (max - min) / deviation;
