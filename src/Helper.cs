@@ -361,16 +361,16 @@ namespace AllocationLab.Misc
 				borrwingMaxAllocation_synBase [item.Key] *= btcSize;
 				borrwingMaxAllocation_synBase [item.Key] *= 1000000;
 			}
-			// The previous target file is read before the new one is written, so the Max output
+			// The previous Max file is read before the new one is written, so the Max output
 			// keeps for each currency the largest target seen across runs, and currencies missing
 			// from this run stay at their old value.
 			var listOld = new Dictionary<string, double> ();
-			if( new FileInfo(Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrency/BorrowingTarget_BaseCurrency.csv")).Exists)
+			if( new FileInfo(Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrencyMax/BorrowingTarget_BaseCurrencyMax.csv")).Exists)
 			{
-				var listBorrowingTarget = CSVEditor.Open (Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrency/BorrowingTarget_BaseCurrency.csv"));
+				var listBorrowingTarget = CSVEditor.Open (Path.Combine(outputDirectoryInfo.FullName, "BorrowingTarget_BaseCurrencyMax/BorrowingTarget_BaseCurrencyMax.csv"));
 				foreach (var borrowingTarget in listBorrowingTarget) 
 				{
-					// A duplicate currency in the previous target file throws here.
+					// A duplicate currency in the previous Max file throws here.
 					listOld.Add (borrowingTarget [0], Double.Parse (borrowingTarget [1]));
 				}
 			}

@@ -60,7 +60,7 @@ namespace AllocationLab.Misc
             string batFileFullPath = batgetfoldersCurrent + "_PmDataToFoldersX.bat";
 
             // Debug.Assert only fires in debug builds. In release, a missing batch file reaches
-            // ExecuteBat, which catches the start failure and only prints it.
+            // ExecuteBat, which prints the start failure and rethrows it, stopping the run.
             Debug.Assert(File.Exists(batFileFullPath), "_PmDataToFoldersX.bat File does not exist");
             ExecuteBat(batFileFullPath, batgetfoldersCurrent);
         }
@@ -216,7 +216,7 @@ namespace AllocationLab.Misc
         {
             try
             {
-                Process pro = new Process();
+                using Process pro = new Process();
                 pro.StartInfo.FileName = batFile;
                 pro.StartInfo.WorkingDirectory = batPath;
                 pro.Start();
@@ -226,6 +226,7 @@ namespace AllocationLab.Misc
             catch (Exception e)
             {
                 Console.WriteLine("Exception Occurred :{0},{1}", e.Message, e.StackTrace.ToString());
+                throw;
             }
         }
 

@@ -229,9 +229,9 @@ namespace AllocationLab.Misc
             SortedList<int, double> days = new SortedList<int, double>();
             for (int i = 0; i < rows.Count; i++)
             {
-                string pnlStr = rows[i][columnIndex];
                 try
                 {
+                    string pnlStr = rows[i][columnIndex];
                     days.Add(int.Parse(rows[i][0].Split(' ')[0]), double.Parse(rows[i][columnIndex]));
                 }
                 catch (Exception)

@@ -95,7 +95,8 @@ namespace AllocationLab.Misc.Tests
         {
             // Portfolio 3e6, -1e6, 1e6 (the missing day of s2 counts 0): daily stdev 2e6, annual
             // volatility on 1e9 of 2e6 / 1e9 * sqrt(252), so the scaler is 60 / sqrt(252).
-            Write("Alloc/s_1/AggregatedPnlSeries.csv", "20240101,1000000\n20240102,-1000000\n20240103,0\n");
+            // A row with one column is skipped.
+            Write("Alloc/s_1/AggregatedPnlSeries.csv", "20240101,1000000\n20240102,-1000000\n20240103,0\nend\n");
             Write("Alloc/s2/AggregatedPnlSeries.csv", "20240101,2000000\n20240103,1000000\n");
             Run("allocatewithtargetvolatility", "Alloc");
             var allocation = Lines("Alloc/Allocation.txt");
@@ -121,6 +122,11 @@ namespace AllocationLab.Misc.Tests
             Write("BaseAllocationToInitX_Input/Allocation.csv", "Root\\ETHUSD_Leg\\Trader@Ex,2500\nRoot\\BTCUSD_Leg\\Trader@Ex,600\n");
             Run("baseallocationtobasecurrencyinitx");
             Assert.Equal("ETH,125000000\nUSD,75000000\n", Read(output + "BorrowingTarget_BaseCurrency/BorrowingTarget_BaseCurrency.csv"));
+            Assert.Equal("ETH,250000000\nUSD,75000000\n", Read(output + "BorrowingTarget_BaseCurrencyMax/BorrowingTarget_BaseCurrencyMax.csv"));
+
+            // A third run, above the second but below the first, still keeps the first in Max.
+            Write("BaseAllocationToInitX_Input/Allocation.csv", "Root\\ETHUSD_Leg\\Trader@Ex,3000\nRoot\\BTCUSD_Leg\\Trader@Ex,600\n");
+            Run("baseallocationtobasecurrencyinitx");
             Assert.Equal("ETH,250000000\nUSD,75000000\n", Read(output + "BorrowingTarget_BaseCurrencyMax/BorrowingTarget_BaseCurrencyMax.csv"));
         }
 
