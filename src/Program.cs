@@ -19,9 +19,9 @@ namespace AllocationLab.Misc
                 // most one branch runs.
                 if (args[0].ToLower() == "genemptydata")
                 {
-                    var symbol = args[1];
-                    var dataFolder = args[2];
-                    Helper.GenerateEmptyDailyBarData(symbol, dataFolder);
+                    var startDateString = args[1];
+                    var endDateString = args[2];
+                    Helper.GenerateEmptyDailyBarData(startDateString, endDateString);
                 }
 
                 if (args[0].ToLower() == "preprocessforpmpnl")
@@ -55,15 +55,15 @@ namespace AllocationLab.Misc
                 }
                 if (args[0].ToLower() == "clearbyallocationtxt")
                 {
-                    var allocationTxt = args[1];
-                    Helper.ClearByAllocationTxt(allocationTxt);
+                    var workingPath = args[1];
+                    Helper.ClearByAllocationTxt(workingPath);
                 }
 
                 if (args[0].ToLower() == "copypnlout")
                 {
-                    var subFolderJobName = args[1];
-                    var fileFilterDate = args[2];
-                    Helper.CopyPnlOut(subFolderJobName, fileFilterDate);
+                    var inputPath = args[1];
+                    var outputPath = args[2];
+                    Helper.CopyPnlOut(inputPath, outputPath);
                 }
 
                 if (args[0].ToLower() == "allocatewithtargetvolatility")
@@ -88,11 +88,11 @@ namespace AllocationLab.Misc
 
                 if (args[0].ToLower() == "addupborrowedcurrency")
                 {
-                    // At least one coin symbol is required. Every argument after the command is
-                    // passed as the symbol list.
+                    // At least one input file is required. Every argument after the command is
+                    // passed as the file list.
                     GoodValue.Assert(args.Length > 1);
-                    var coinSymbols = ArrayEditor<string>.GetRange(args, 1, args.Length - 1);
-                    Helper.AddUpBorrowedCoin(coinSymbols);
+                    var inputFilePaths = ArrayEditor<string>.GetRange(args, 1, args.Length - 1);
+                    Helper.AddUpBorrowedCoin(inputFilePaths);
                 }
 
                 if (args[0].ToLower() == "extractzip")
@@ -106,8 +106,8 @@ namespace AllocationLab.Misc
                 if (args[0].ToLower() == "checktickdata")
                 {
                     GoodValue.Assert(args.Length == 2);
-                    var symbolName = args[1];
-                    Helper.CheckTickData(symbolName);
+                    var tickDataPath = args[1];
+                    Helper.CheckTickData(tickDataPath);
                 }
             }
 
