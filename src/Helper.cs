@@ -113,7 +113,7 @@ namespace AllocationLab.Misc
 			foreach (var subDirectory in subDirectoryList) 
 			{
 				var pnlFilePath = Path.Combine (subDirectory.FullName, "AggregatedPnlSeries.csv");
-				var pnlFileList = ALib.Data.CSVOperation.CSVEditor.Open (pnlFilePath);
+				var pnlFileList = CSVEditor.Open (pnlFilePath);
 				foreach (var pnlLine in pnlFileList) 
 				{
 					var time = int.Parse (pnlLine [0]);
@@ -130,8 +130,7 @@ namespace AllocationLab.Misc
 			{
 				// The result is written as AggregatedPnlSeries.csv in inputPath itself, the same
 				// name the children use.
-				string rs = item.Key.ToString () + "," + item.Value.ToString ();
-				listString.Add (rs);
+				listString.Add (item.Key.ToString () + "," + item.Value.ToString ());
 			}
 			var outputFilePath = Path.Combine (inputPath, "AggregatedPnlSeries.csv");
 			var outputFileInfo = new FileInfo (outputFilePath);
@@ -248,10 +247,10 @@ namespace AllocationLab.Misc
 			{
 				foreach (var file in files)
 				{
-					var fileName = System.IO.Path.GetFileName(file);
+					var fileName = Path.GetFileName(file);
 					if (fileName == "AggregatedPnlSeries.csv")
 					{
-						var directoryName = System.IO.Path.GetDirectoryName(file);
+						var directoryName = Path.GetDirectoryName(file);
 						_listInputPnlPath.Add (directoryName);
 					}
 				}
@@ -517,8 +516,7 @@ namespace AllocationLab.Misc
 					var startPrice = double.Parse(tickList[0][3]);
 					foreach (var tickInfo in tickList)
 					{
-						var temVolume = double.Parse(tickInfo[2]);
-						volume += temVolume;
+						volume += double.Parse(tickInfo[2]);
 						timeRange = double.Parse(tickInfo[3]) - startPrice;
 
 					}
@@ -529,7 +527,7 @@ namespace AllocationLab.Misc
 					{
 						// Example: volume 1015 over a span of 1000 gives 0.015, beyond the 1%
 						// tolerance, so the file is listed.
-						var discrapency = 1.0 * volume / timeRange - 1.0;
+						var discrapency = volume / timeRange - 1.0;
 
 						if (Math.Abs (discrapency) <= 0.01) 
 						{

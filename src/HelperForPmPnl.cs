@@ -109,7 +109,7 @@ namespace AllocationLab.Misc
                     // int such as 20240105, and int.Parse throws on a header or a non-numeric
                     // value.
                     var d = int.Parse(lines[lines.Count - 1][0]);
-                    ALib.GoodValue.Assert(d > 0);
+                    GoodValue.Assert(d > 0);
                     if (lastDate < d)
                     {
                         lastDate = d;
@@ -126,7 +126,7 @@ namespace AllocationLab.Misc
                 }
             }
             // If every file is empty, lastDate stays 0 and is still passed to the converter.
-            var lastDatetime = ALib.DateTimeConverter.ToDate(lastDate);
+            var lastDatetime = DateTimeConverter.ToDate(lastDate);
             // Staleness allows for weekends. On Monday the newest data may be from Friday (3 days
             // back), on Sunday from Friday (2 days back), and on other days from the previous day.
             if (DateTime.Now.DayOfWeek == DayOfWeek.Monday)
@@ -164,7 +164,7 @@ namespace AllocationLab.Misc
                 if (lines.Count > 0)
                 {
                     var d = int.Parse(lines[lines.Count - 1][0]);
-                    ALib.GoodValue.Assert(d > 0);
+                    GoodValue.Assert(d > 0);
                     if (d < lastDate)
                     {
                         Console.WriteLine("DateError:" + file.FullName);
@@ -225,7 +225,7 @@ namespace AllocationLab.Misc
             }
             catch (Exception e)
             {
-                Console.WriteLine("Exception Occurred :{0},{1}", e.Message, e.StackTrace.ToString());
+                Console.WriteLine("Exception Occurred :{0},{1}", e.Message, e.StackTrace);
                 throw;
             }
         }
@@ -275,11 +275,10 @@ namespace AllocationLab.Misc
             {
                 foreach (string file in files)
                 {
-                    string fileFullName = file;
-                    string fileName = Path.GetFileName(fileFullName);
+                    string fileName = Path.GetFileName(file);
                     if (fileName == "AggregatedPnlSeries.csv")
                     {
-                        String name = Path.GetDirectoryName(fileFullName);
+                        String name = Path.GetDirectoryName(file);
                         _listPathSource.Add(name);
                     }
                 }

@@ -231,7 +231,6 @@ namespace AllocationLab.Misc
             {
                 try
                 {
-                    string pnlStr = rows[i][columnIndex];
                     days.Add(int.Parse(rows[i][0].Split(' ')[0]), double.Parse(rows[i][columnIndex]));
                 }
                 catch (Exception)

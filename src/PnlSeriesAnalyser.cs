@@ -369,7 +369,7 @@ namespace AllocationLab.Misc
         /// </summary>
         public static bool IsReferable(List<double> pnlSeries)
         {
-            return GetNumberOfNoneZeroPnl(pnlSeries) >= _minNonZeroSamples ? true : false;
+            return GetNumberOfNoneZeroPnl(pnlSeries) >= _minNonZeroSamples;
         }
 
         public static int GetNumberOfNoneZeroPnl(IList<double> pnlList)
