@@ -425,22 +425,22 @@ namespace AllocationLab.Misc
 					listPnlFiles.RemoveAt (i);
 				}
 			}
-			var zeroPntPath = Path.Combine(xResultPath, "ZeroAllocation");
-			var zeroAllocationFolder = new DirectoryInfo(zeroPntPath);
+			var zeroAllocationPath = Path.Combine(xResultPath, "ZeroAllocation");
+			var zeroAllocationFolder = new DirectoryInfo(zeroAllocationPath);
 			if(zeroAllocationFolder.Exists)
 			{
 				zeroAllocationFolder.Delete(true);
 			}
 			zeroAllocationFolder.Create();
 
-			var zeroAllocationFile = new FileInfo(Path.Combine(zeroPntPath, "Allocation.txt"));
+			var zeroAllocationFile = new FileInfo(Path.Combine(zeroAllocationPath, "Allocation.txt"));
 			// The empty file has to exist before Configuration is built over it.
 			zeroAllocationFile.Create().Close();
-			var zeroAllocationConfig = new Configuration(Path.Combine(zeroPntPath, "Allocation.txt"));
+			var zeroAllocationConfig = new Configuration(Path.Combine(zeroAllocationPath, "Allocation.txt"));
 
 			foreach(var pnlFile in listPnlFiles)
 			{
-				Dir.CopyFolder(pnlFile.Directory, new DirectoryInfo(Path.Combine(zeroPntPath, pnlFile.Directory.Name)), true);
+				Dir.CopyFolder(pnlFile.Directory, new DirectoryInfo(Path.Combine(zeroAllocationPath, pnlFile.Directory.Name)), true);
 				zeroAllocationConfig.AddAttribute(pnlFile.Directory.Name, "1");
 			}
 			zeroAllocationConfig.AddAttribute("#Scaler", "1");
@@ -449,13 +449,13 @@ namespace AllocationLab.Misc
 
 			// Runs after the copies so the folder-level series adds up only the series just
 			// copied.
-			GeneratePortfolioPnl(zeroPntPath);
+			GeneratePortfolioPnl(zeroAllocationPath);
 
-			var emptyAllocationConfig = new Configuration(Path.Combine(xResultPath, "Allocation.txt"));
+			var resultAllocationConfig = new Configuration(Path.Combine(xResultPath, "Allocation.txt"));
 			// Gives the ZeroAllocation folder weight zero in the parent Allocation.txt, which
 			// ClearByAllocationTxt reads as a folder to move away.
-			emptyAllocationConfig.AddAttribute("ZeroAllocation", "0");
-			emptyAllocationConfig.Save();
+			resultAllocationConfig.AddAttribute("ZeroAllocation", "0");
+			resultAllocationConfig.Save();
 		}
 
 		public static void AddUpBorrowedCoin(string[] inputFilePathArray)

@@ -55,14 +55,14 @@ namespace AllocationLab.Misc
 
             // Resets _currentPath, so this step also works when called without Preprocess.
             _currentPath = Environment.CurrentDirectory;
-            string batgetfoldersCurrent = _currentPath + batPath;
+            string batFolderPath = _currentPath + batPath;
 
-            string batFileFullPath = batgetfoldersCurrent + "_PmDataToFoldersX.bat";
+            string batFileFullPath = batFolderPath + "_PmDataToFoldersX.bat";
 
             // Debug.Assert only fires in debug builds. In release, a missing batch file reaches
             // ExecuteBat, which prints the start failure and rethrows it, stopping the run.
             Debug.Assert(File.Exists(batFileFullPath), "_PmDataToFoldersX.bat File does not exist");
-            ExecuteBat(batFileFullPath, batgetfoldersCurrent);
+            ExecuteBat(batFileFullPath, batFolderPath);
         }
 
         //retrieve AggregatedPnlSeries.csv
@@ -89,11 +89,11 @@ namespace AllocationLab.Misc
             }
 
             //execute _MappingCopyPmPnl.bat
-            string batgetfoldersCurrent = _currentPath + "/2.MappingCopyPmPnl/";
-            string batFileFullPath = batgetfoldersCurrent + "_MappingCopyPmPnl.bat";
+            string batFolderPath = _currentPath + "/2.MappingCopyPmPnl/";
+            string batFileFullPath = batFolderPath + "_MappingCopyPmPnl.bat";
 
             Debug.Assert(File.Exists(batFileFullPath), "_MappingCopyPmPnl.bat File does not exist");
-            ExecuteBat(batFileFullPath, batgetfoldersCurrent);
+            ExecuteBat(batFileFullPath, batFolderPath);
 
             //Check Files
             //check latest date
@@ -190,12 +190,12 @@ namespace AllocationLab.Misc
             deleteDirectory(filePath);
             Directory.CreateDirectory(filePath);
 
-            string filepathOutput = _currentPath + "/3.GroupByLegs/Output_GroupedByBothLegs/";
-            deleteDirectory(filepathOutput);
-            filepathOutput = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg1/";
-            deleteDirectory(filepathOutput);
-            filepathOutput = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg2/";
-            deleteDirectory(filepathOutput);
+            string groupOutputPath = _currentPath + "/3.GroupByLegs/Output_GroupedByBothLegs/";
+            deleteDirectory(groupOutputPath);
+            groupOutputPath = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg1/";
+            deleteDirectory(groupOutputPath);
+            groupOutputPath = _currentPath + "/3.GroupByLegs/Output_GroupedByLeg2/";
+            deleteDirectory(groupOutputPath);
 
             _listPathSource.Clear();
             GetDirectories(filePathOutput);
@@ -205,11 +205,11 @@ namespace AllocationLab.Misc
                 CopyFiles(_listPathSource[i], filePath);
             }
 
-            string batgetfoldersCurrent = _currentPath + "/3.GroupByLegs/";
-            string batFileFullPath = batgetfoldersCurrent + "GroupByLegs.bat";
+            string batFolderPath = _currentPath + "/3.GroupByLegs/";
+            string batFileFullPath = batFolderPath + "GroupByLegs.bat";
 
             Debug.Assert(File.Exists(batFileFullPath), "GroupByLegs.bat File does not exist");
-            ExecuteBat(batFileFullPath, batgetfoldersCurrent);
+            ExecuteBat(batFileFullPath, batFolderPath);
         }
 
         static void ExecuteBat(string batFile, string batPath)

@@ -333,11 +333,11 @@ namespace AllocationLab.Misc
         /// </summary>
         public static double GetSharpeFromAggregatedPnlFile(FileInfo aggregatedPnlFile)
         {
-            var file1 = CSVEditor.Open(aggregatedPnlFile.FullName);
+            var rows = CSVEditor.Open(aggregatedPnlFile.FullName);
             var totalPnlList = new List<double>();
-            for (var i = 0; i < file1.Count; i++)
+            for (var i = 0; i < rows.Count; i++)
             {
-                totalPnlList.Add(double.Parse(file1[i][1]));
+                totalPnlList.Add(double.Parse(rows[i][1]));
             }
             double sharpeRatio = -1000;
             double volatility;
@@ -350,11 +350,11 @@ namespace AllocationLab.Misc
 
         public static double GetCalmarFromAggregatedPnlFile(FileInfo aggregatedPnlFile)
         {
-            var file1 = CSVEditor.Open(aggregatedPnlFile.FullName);
+            var rows = CSVEditor.Open(aggregatedPnlFile.FullName);
             var totalPnlList = new List<double>();
-            for (var i = 0; i < file1.Count; i++)
+            for (var i = 0; i < rows.Count; i++)
             {
-                totalPnlList.Add(double.Parse(file1[i][1]));
+                totalPnlList.Add(double.Parse(rows[i][1]));
             }
             double calmarRatio = -1000;
             if (IsReferable(totalPnlList))
